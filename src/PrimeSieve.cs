@@ -1,0 +1,284 @@
+using System;
+
+internal sealed class PrimeSieve
+{
+    public uint PrimeCount;
+
+    public uint[] Primes;
+
+    public PrimeSieve()
+        : this(2000)
+    {
+
+    }
+
+    public PrimeSieve(uint limit)
+    {
+        uint candidate = 2;
+
+        var sieve = new sbyte[limit + 1];
+
+        for (uint index = 0; index <= limit; index++)
+        {
+            sieve[index] = 1;
+        }
+
+        PrimeCount = 0;
+
+        for (; ; candidate++)
+        {
+            while (sieve[candidate] == 0)
+                candidate++;
+
+            if (candidate == limit)
+                break;
+
+            PrimeCount++;
+
+            for (uint index = candidate * 2; index < limit; index += candidate)
+            {
+                sieve[index] = 0;
+            }
+        }
+
+        Primes = new uint[PrimeCount];
+
+        PrimeCount = 0;
+
+        for (candidate = 2; candidate < limit; candidate++)
+        {
+            if (sieve[candidate] != 0)
+            {
+                Primes[PrimeCount] = candidate;
+                PrimeCount++;
+            }
+        }
+    }
+
+    ~PrimeSieve()
+    {
+
+    }
+
+    public BigNumber NextPrime(BigNumber start)
+    {
+        uint window = 1000;
+        var candidates = new sbyte[window];
+
+        for (; ; )
+        {
+            uint index = 0;
+
+            for (; index < window; index++)
+            {
+                candidates[index] = 1;
+            }
+
+            for (index = 0; index < PrimeCount; index++)
+            {
+                uint prime = Primes[index];
+
+                uint offset = (uint)(start % (BigNumber)prime);
+
+                if (offset != 0)
+                    offset = prime - offset;
+
+                for (; offset < window; offset += prime)
+                {
+                    candidates[offset] = 0;
+                }
+            }
+
+            for (index = 0; index < window; index++)
+            {
+                if (candidates[index] != 0 && IsPrime(start))
+                {
+                    return start;
+                }
+
+                start += (BigNumber)1u;
+            }
+        }
+    }
+
+    public bool IsPrimeWithBound(BigNumber value, BigNumber cofactor, BigNumber bound)
+    {
+        cofactor = (BigNumber)1u;
+
+        for (uint index = 0; index < PrimeCount; index++)
+        {
+            uint prime = Primes[index];
+
+            while (value % (BigNumber)prime == (BigNumber)0u)
+            {
+                if (value == (BigNumber)prime)
+                    return true;
+
+                value /= (BigNumber)prime;
+                cofactor *= (BigNumber)prime;
+
+                if (value < bound)
+                    return false;
+            }
+        }
+
+        return IsPrime(value);
+    }
+
+    private BigNumber NextSafePrime(BigNumber start)
+    {
+        return NextSafePrime(start, (BigNumber)0u);
+    }
+
+    private BigNumber NextSafePrime(BigNumber start, BigNumber limit)
+    {
+        uint window = 40000;
+        var lowCandidates = new sbyte[window];
+        var highCandidates = new sbyte[2 * window];
+
+        for (; ; )
+        {
+            uint index = 0;
+
+            for (; index < window; index++)
+            {
+                lowCandidates[index] = 1;
+            }
+
+            index = 0;
+
+            for (; index < 2 * window; index++)
+            {
+                highCandidates[index] = 1;
+            }
+
+            index = 0;
+
+            for (; index < PrimeCount; index++)
+            {
+                uint prime = Primes[index];
+
+                uint offset = (uint)(start % (BigNumber)prime);
+
+                if (offset != 0)
+                    offset = prime - offset;
+
+                for (; offset < window; offset += prime)
+                {
+                    lowCandidates[offset] = 0;
+                }
+
+                offset = (uint)((start * (BigNumber)2u + (BigNumber)1u) % (BigNumber)prime);
+
+                if (offset != 0)
+                    offset = prime - offset;
+
+                for (; offset < 2 * window; offset += prime)
+                {
+                    highCandidates[offset] = 0;
+                }
+            }
+
+            index = 0;
+
+            for (; index < window; index++)
+            {
+                if ((lowCandidates[index] != 0)
+                    && (highCandidates[index * 2] != 0)
+                    && (PassesBase2Test(start))
+                    && (PassesBase2Test(start * (BigNumber)2u + (BigNumber)1u))
+                    && (IsPrime(start))
+                    && (IsPrime(start * (BigNumber)2u + (BigNumber)1u)))
+                {
+                    return start;
+                }
+
+                start += (BigNumber)1u;
+            }
+        }
+    }
+
+    public static bool PassesBase2Test(BigNumber an)
+    {
+        return BigNumber.ModPow((BigNumber)2u, an - (BigNumber)1u, an) == (BigNumber)1u;
+    }
+
+    public static bool PassesSmallBases(BigNumber an)
+    {
+        uint[] bases = new uint[]
+    {
+        2, 3, 5, 7
+    };
+
+        for (uint index = 0; index < 4; index++)
+        {
+            if (BigNumber.ModPow((BigNumber)bases[index], an - (BigNumber)1u, an) != (BigNumber)1u)
+                return false;
+        }
+
+        return true;
+    }
+
+    public static BigNumber RandomBelow(BigNumber an)
+    {
+        BigNumber am = (BigNumber)0u;
+
+        var random = new Random();
+        while (am < an)
+            am = am * (BigNumber)32767u + (BigNumber)(uint)random.Next(32767);
+
+        return am % an;
+    }
+
+    public static bool PassesRabinMiller(BigNumber an)
+    {
+        uint rounds = 100;
+        uint shifts = 0;
+
+        BigNumber am = an - (BigNumber)1u;
+
+        while (am % (BigNumber)2u == (BigNumber)0u)
+        {
+            shifts++;
+            am /= (BigNumber)2u;
+        }
+
+        for (uint k = 1; k <= rounds; ++k)
+        {
+            BigNumber witness = (BigNumber)1u + RandomBelow(an);
+
+            BigNumber x = BigNumber.ModPow(witness, am, an);
+
+            if (x == (BigNumber)1u || x == (an - (BigNumber)1u))
+            {
+                continue;
+            }
+            else
+            {
+                for (uint step = 1; ; ++step)
+                {
+                    if (step == shifts)
+                        return false;
+
+                    x = x * x % an;
+
+                    if (x == (an - (BigNumber)1u))
+                    {
+                        break;
+                    }
+                    if (x == (BigNumber)1u)
+                    {
+                        return false;
+                    }
+                }
+            }
+        }
+
+        return true;
+    }
+
+    public static bool IsPrime(BigNumber an)
+    {
+        return (PassesSmallBases(an) && PassesRabinMiller(an));
+    }
+}

@@ -1,0 +1,5 @@
+internal sealed class Transcript
+{
+    public BigNumber Challenge = new BigNumber();
+    public BigNumber Response = new BigNumber();
+}
