@@ -75,7 +75,7 @@ internal sealed class KeyedSystem : LucasGroup
       return ExtractValue(n * this.Generator);
     }
 
-    public BigNumber Encrypt(BigNumber value, BigNumber ephemeral)
+    public BigNumber Encrypt(BigNumber value, out BigNumber ephemeral)
     {
       BigNumber k = RandomUnit();
       ephemeral = ExtractValue(k * Generator);
