@@ -245,7 +245,7 @@ internal sealed class PrimeSieve
 
         for (uint k = 1; k <= rounds; ++k)
         {
-            BigNumber witness = (BigNumber)1u + RandomBelow(an);
+            BigNumber witness = (BigNumber)1u + RandomBelow(an - (BigNumber)1u);
 
             BigNumber x = BigNumber.ModPow(witness, am, an);
 
