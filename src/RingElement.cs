@@ -82,7 +82,8 @@ internal sealed class RingElement : ICloneable
     public static RingElement Square(RingElement x)
     {
         RingElement u = new RingElement(x.Ring);
-        x.Ring.SquareRootWords(x.Words, u.Words);
+        u.Words = x.Ring.SquareWords(x.Words);
+        x.Ring.Reduce(u.Words);
         return u;
     }
 

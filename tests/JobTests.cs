@@ -53,6 +53,9 @@ public class JobTests
         Assert.Equal(BigInteger.One, LucasGroup.ExtractValue(rootOfB));
         Assert.True(IsInfinity(rootOfB + rootOfB));
         Assert.True(IsInfinity(system.Generator - system.Generator));
+
+        RingElement x = system.Generator.Numerator;
+        Assert.Equal((x * x).Words, RingElement.Square(x).Words);
     }
 
     [Fact]
