@@ -23,7 +23,7 @@ internal sealed class IrreducibleSearch : ICloneable
       polynomial = x.polynomial;
       lowerBound = x.lowerBound;
       upperBound = x.upperBound;
-      seedTable = (uint[])x.seedTable.Clone();
+      seedTable = (uint[])x.seedTable?.Clone();
       smallPrimeProduct = (BigNumber)x.smallPrimeProduct.Clone();
     }
 

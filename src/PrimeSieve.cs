@@ -101,7 +101,7 @@ internal sealed class PrimeSieve
         }
     }
 
-    public bool IsPrimeWithBound(BigNumber value, BigNumber cofactor, BigNumber bound)
+    public bool IsPrimeWithBound(BigNumber value, out BigNumber cofactor, BigNumber bound)
     {
         cofactor = (BigNumber)1u;
 
@@ -223,7 +223,7 @@ internal sealed class PrimeSieve
     {
         BigNumber am = (BigNumber)0u;
 
-        var random = new Random();
+        var random = Random.Shared;
         while (am < an)
             am = am * (BigNumber)32767u + (BigNumber)(uint)random.Next(32767);
 

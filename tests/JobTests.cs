@@ -132,8 +132,8 @@ public class JobTests
         Assert.True(PrimeSieve.IsPrime(65537));
         Assert.False(PrimeSieve.IsPrime(100));
         Assert.False(PrimeSieve.IsPrime(29341));
-        Assert.True(sieve.IsPrimeWithBound(6 * 1000003, 0, 1000));
-        Assert.False(sieve.IsPrimeWithBound(2 * 1000003, 0, 2000000));
+        Assert.True(sieve.IsPrimeWithBound(6 * 1000003, out _, 1000));
+        Assert.False(sieve.IsPrimeWithBound(2 * 1000003, out _, 2000000));
     }
 
     [Fact]
