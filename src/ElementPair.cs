@@ -16,8 +16,8 @@ internal sealed class ElementPair : ICloneable
 
     public ElementPair(LucasGroup group)
     {
-        Numerator = new RingElement((BinaryField)group);
-        Denominator = new RingElement((BinaryField)group);
+        Numerator = new RingElement(group);
+        Denominator = new RingElement(group);
         Owner = group;
     }
 

@@ -21,7 +21,7 @@ internal sealed class ExtendedParameterSet : ParameterSet, ICloneable
         Sigma = (BigNumber)0u;
     }
 
-    protected ExtendedParameterSet(ExtendedParameterSet other) : base((ParameterSet)other)
+    protected ExtendedParameterSet(ExtendedParameterSet other) : base(other)
     {
         Sigma = (BigNumber)other.Sigma.Clone();
         Tau = (BigNumber)other.Tau.Clone();

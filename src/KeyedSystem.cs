@@ -111,9 +111,7 @@ internal sealed class KeyedSystem : LucasGroup
       var s = ComputeTrace(transcript.Response * Generator - transcript.Challenge * this.FromValue(publicValue));
       var v = combiner != null ? combiner(message + s, this.Order) % (BigNumber.PowerOfTwo(bits) - (BigNumber)1u) : ((message + s) % this.Order);
 
-      if (!(v == transcript.Challenge))
-        return false;
-      return true;
+      return v == transcript.Challenge;
     }
 
     public Transcript CreateResponse(BigNumber n, BigNumber j, Combiner combiner)
@@ -140,8 +138,7 @@ internal sealed class KeyedSystem : LucasGroup
 
       BigNumber second = transcript.Challenge * inverse % this.Order;
       BigNumber check = ComputeTrace(first * Generator + second * this.FromValue(publicValue)) % this.Order;
-      if (!(check == transcript.Challenge)) return false;
-      return true;
+      return check == transcript.Challenge;
     }
 
     public delegate BigNumber Combiner(BigNumber value, BigNumber modulus);

@@ -8,7 +8,7 @@ internal class LucasGroup : BinaryField, ICloneable
     private RingElement curveConstant = new RingElement();
 
     protected LucasGroup(LucasGroup x)
-        : base((BinaryField)x)
+        : base(x)
     {
         if (x.Generator != null)
         {
@@ -104,13 +104,11 @@ internal class LucasGroup : BinaryField, ICloneable
 
     public ElementPair FromValue(BigNumber u)
     {
-        BigNumber b;
-        b = u;
-        uint lowBit = (uint)(b & (BigNumber)1u);
+        uint lowBit = (uint)(u & (BigNumber)1u);
         ElementPair res = new ElementPair(this);
 
-        b >>= 1;
-        LoadWords(b, res.Numerator.Words);
+        u >>= 1;
+        LoadWords(u, res.Numerator.Words);
 
         if (res.Numerator.Words[0] != 0 || lowBit != 0)
         {
@@ -143,12 +141,9 @@ internal class LucasGroup : BinaryField, ICloneable
         }
         else
         {
-            uint[] slope = new uint[386];
-            uint[] first = new uint[386];
-            uint[] second = new uint[386];
-            uint[] third = new uint[386];
+            uint[] slope, second, third;
 
-            first = AddWords(k.Numerator.Words, i.Numerator.Words);
+            uint[] first = AddWords(k.Numerator.Words, i.Numerator.Words);
 
             if (first[0] == 0)
             {
@@ -269,7 +264,7 @@ internal class LucasGroup : BinaryField, ICloneable
             b.Denominator.Words[0] = 0;
             if (test.Words[0] != 0)
             {
-                RingElement y = new RingElement((BinaryField)this);
+                RingElement y = new RingElement(this);
                 RingElement quotient = test / SquareOf(b.Numerator);
                 if (TraceOf(quotient.Words) != 0)
                 {

@@ -210,7 +210,7 @@ internal sealed class PrimeSieve
         2, 3, 5, 7
     };
 
-        for (uint index = 0; index < 4; index++)
+        for (uint index = 0; index < bases.Length; index++)
         {
             if (BigNumber.ModPow((BigNumber)bases[index], an - (BigNumber)1u, an) != (BigNumber)1u)
                 return false;

@@ -72,8 +72,7 @@ internal sealed class RingElement : ICloneable
     public static RingElement operator /(RingElement x, RingElement i)
     {
         RingElement k = new RingElement(i.Ring);
-        var u = new uint[386];
-        u = i.Ring.InvertWords(i.Words);
+        var u = i.Ring.InvertWords(i.Words);
         k.Words = i.Ring.MultiplyWords(x.Words, u);
         i.Ring.Reduce(k.Words);
         return k;
