@@ -7,7 +7,7 @@ internal sealed class ElementPair : ICloneable
     {
     }
 
-    protected ElementPair(ElementPair s)
+    private ElementPair(ElementPair s)
     {
         Owner = s.Owner;
         Numerator = (RingElement)s.Numerator.Clone();

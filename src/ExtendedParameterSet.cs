@@ -21,14 +21,14 @@ internal sealed class ExtendedParameterSet : ParameterSet, ICloneable
         Sigma = (BigNumber)0u;
     }
 
-    protected ExtendedParameterSet(ExtendedParameterSet other) : base(other)
+    private ExtendedParameterSet(ExtendedParameterSet other) : base(other)
     {
         Sigma = (BigNumber)other.Sigma.Clone();
         Tau = (BigNumber)other.Tau.Clone();
         Rho = (BigNumber)other.Rho.Clone();
     }
 
-    public object Clone()
+    public new object Clone()
     {
         return new ExtendedParameterSet(this);
     }

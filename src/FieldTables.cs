@@ -39,10 +39,6 @@ class FieldTables : ICloneable
         Mask = other.Mask;
     }
 
-    ~FieldTables()
-    {
-    }
-
     public uint[] ComputeWeights()
     {
         uint[] table = new uint[Size];

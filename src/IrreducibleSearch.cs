@@ -17,7 +17,7 @@ internal sealed class IrreducibleSearch : ICloneable
     private IrreducibleSearch()
     { }
 
-    protected IrreducibleSearch(IrreducibleSearch x)
+    private IrreducibleSearch(IrreducibleSearch x)
     {
       degree = x.degree;
       polynomial = x.polynomial;
@@ -87,10 +87,6 @@ internal sealed class IrreducibleSearch : ICloneable
       {
         smallPrimeProduct *= (BigNumber)sieve.Primes[index];
       }
-    }
-
-    ~IrreducibleSearch()
-    {
     }
 
     private static bool IsSmallPrime(uint value)

@@ -34,11 +34,6 @@ internal sealed class KeyedSystem : LucasGroup
         new ParameterSet(10, 17, 3, 9, 48, 28, 1)
     };
 
-    ~KeyedSystem()
-    {
-
-    }
-
     public uint NextUInt(uint limit)
     {
       if (limit == 0u)

@@ -332,7 +332,7 @@ internal class LucasGroup : BinaryField, ICloneable
         return m;
     }
 
-    public object Clone()
+    public new object Clone()
     {
         return new LucasGroup(this);
     }

@@ -55,11 +55,6 @@ internal sealed class PrimeSieve
         }
     }
 
-    ~PrimeSieve()
-    {
-
-    }
-
     public BigNumber NextPrime(BigNumber start)
     {
         uint window = 1000;

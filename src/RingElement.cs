@@ -5,7 +5,7 @@ internal sealed class RingElement : ICloneable
     public BinaryField Ring;
     public uint[] Words = new uint[386];
 
-    protected RingElement(RingElement x)
+    private RingElement(RingElement x)
     {
         Ring = (BinaryField)x.Ring.Clone();
         Words = (uint[])x.Words.Clone();
