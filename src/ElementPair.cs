@@ -10,14 +10,14 @@ internal sealed class ElementPair : ICloneable
     private ElementPair(ElementPair s)
     {
         Owner = s.Owner;
-        Numerator = (RingElement)s.Numerator.Clone();
-        Denominator = (RingElement)s.Denominator.Clone();
+        X = (RingElement)s.X.Clone();
+        Y = (RingElement)s.Y.Clone();
     }
 
     public ElementPair(LucasGroup group)
     {
-        Numerator = new RingElement(group);
-        Denominator = new RingElement(group);
+        X = new RingElement(group);
+        Y = new RingElement(group);
         Owner = group;
     }
 
@@ -42,6 +42,6 @@ internal sealed class ElementPair : ICloneable
     }
 
     public LucasGroup Owner;
-    public RingElement Numerator;
-    public RingElement Denominator;
+    public RingElement X;
+    public RingElement Y;
 }

@@ -54,76 +54,76 @@ internal sealed class KeyedSystem : LucasGroup
 
     public BigNumber RandomUnit()
     {
-      BigNumber n1 = (BigNumber)0u;
+      BigNumber value = (BigNumber)0u;
 
-      for (; n1 < this.Order; n1 = (n1 << 15) + (BigNumber)this.NextUInt(32768u))
+      for (; value < this.Order; value = (value << 15) + (BigNumber)this.NextUInt(32768u))
       {
       }
 
-      n1 = (BigNumber)2u + n1 % (this.Order - (BigNumber)3u);
+      value = (BigNumber)2u + value % (this.Order - (BigNumber)3u);
 
-      return n1;
+      return value;
     }
 
-    public BigNumber Embed(BigNumber n)
+    public BigNumber Embed(BigNumber privateKey)
     {
-      return ExtractValue(n * this.Generator);
+      return ExtractValue(privateKey * this.Generator);
     }
 
     public BigNumber Encrypt(BigNumber value, out BigNumber ephemeral)
     {
       BigNumber k = RandomUnit();
       ephemeral = ExtractValue(k * Generator);
-      return ComputeTrace(k * this.FromValue(value));
+      return ExtractX(k * this.FromValue(value));
     }
 
     public BigNumber Decrypt(BigNumber key, BigNumber value)
     {
       ElementPair point = key * this.FromValue(value);
-      return ComputeTrace(point);
+      return ExtractX(point);
     }
 
-    public Transcript CreateTranscript(BigNumber n, BigNumber j, Combiner combiner, uint bits)
+    public Transcript CreateTranscript(BigNumber message, BigNumber privateKey, Combiner combiner, uint bits)
     {
-      Transcript wv = new Transcript();
+      Transcript transcript = new Transcript();
       BigNumber nonce;
 
       do
       {
         nonce = RandomUnit();
-        BigNumber trace = ComputeTrace(nonce * Generator);
+        BigNumber x = ExtractX(nonce * Generator);
 
-        wv.Challenge = combiner != null ? combiner(trace + n, this.Order) % (BigNumber.PowerOfTwo(bits) - (BigNumber)1u) : ((trace + n) % this.Order);
+        transcript.Challenge = combiner != null ? combiner(x + message, this.Order) % (BigNumber.PowerOfTwo(bits) - (BigNumber)1u) : ((x + message) % this.Order);
       }
-      while (wv.Challenge == (BigNumber)0u);
+      while (transcript.Challenge == (BigNumber)0u);
 
-      wv.Response = (nonce + j * wv.Challenge) % this.Order;
-      return wv;
+      transcript.Response = (nonce + privateKey * transcript.Challenge) % this.Order;
+      return transcript;
     }
 
     public bool CheckTranscript(BigNumber message, Transcript transcript, BigNumber publicValue, Combiner combiner, uint bits)
     {
-      var s = ComputeTrace(transcript.Response * Generator - transcript.Challenge * this.FromValue(publicValue));
+      var s = ExtractX(transcript.Response * Generator - transcript.Challenge * this.FromValue(publicValue));
       var v = combiner != null ? combiner(message + s, this.Order) % (BigNumber.PowerOfTwo(bits) - (BigNumber)1u) : ((message + s) % this.Order);
 
       return v == transcript.Challenge;
     }
 
-    public Transcript CreateResponse(BigNumber n, BigNumber j, Combiner combiner)
+    public Transcript CreateResponse(BigNumber message, BigNumber privateKey, Combiner combiner)
     {
-      Transcript wv = new Transcript();
+      Transcript transcript = new Transcript();
       BigNumber nonce;
 
       do
       {
         nonce = RandomUnit();
-        BigNumber trace = ComputeTrace(nonce * Generator);
-        wv.Challenge = trace % this.Order;
+        BigNumber x = ExtractX(nonce * Generator);
+        transcript.Challenge = x % this.Order;
       }
-      while (wv.Challenge == (BigNumber)0u);
+      while (transcript.Challenge == (BigNumber)0u);
 
-      wv.Response = BigNumber.ModInverse(nonce, this.Order) * (combiner(n, this.Order) + j * wv.Challenge) % this.Order;
-      return wv;
+      transcript.Response = BigNumber.ModInverse(nonce, this.Order) * (combiner(message, this.Order) + privateKey * transcript.Challenge) % this.Order;
+      return transcript;
     }
 
     public bool CheckResponse(BigNumber message, Transcript transcript, BigNumber publicValue, Combiner combiner)
@@ -132,7 +132,7 @@ internal sealed class KeyedSystem : LucasGroup
       BigNumber first = combiner(message, this.Order) * inverse % this.Order;
 
       BigNumber second = transcript.Challenge * inverse % this.Order;
-      BigNumber check = ComputeTrace(first * Generator + second * this.FromValue(publicValue)) % this.Order;
+      BigNumber check = ExtractX(first * Generator + second * this.FromValue(publicValue)) % this.Order;
       return check == transcript.Challenge;
     }
 

@@ -57,7 +57,7 @@ internal class LucasGroup : BinaryField, ICloneable
             do
             {
                 Generator = cofactor * Sample();
-            } while (Generator.Numerator.Words[0] + Generator.Denominator.Words[0] == 0);
+            } while (Generator.X.Words[0] + Generator.Y.Words[0] == 0);
 
             e.Rho = ExtractValue(Generator);
         }
@@ -73,7 +73,7 @@ internal class LucasGroup : BinaryField, ICloneable
 
         do
         {
-            FillRandom(point.Numerator.Words);
+            FillRandom(point.X.Words);
         }
         while (Lift(point) == 0);
 
@@ -84,13 +84,13 @@ internal class LucasGroup : BinaryField, ICloneable
     {
         BigNumber value = (BigNumber)0u;
 
-        if (d.Numerator.Words[0] != 0)
+        if (d.X.Words[0] != 0)
         {
-            value = ComputeTrace(d);
+            value = ExtractX(d);
 
-            value = value * (BigNumber)2u + (BigNumber)LowBit(d.Denominator / d.Numerator);
+            value = value * (BigNumber)2u + (BigNumber)LowBit(d.Y / d.X);
         }
-        else if (d.Denominator.Words[0] != 0u)
+        else if (d.Y.Words[0] != 0u)
         {
             value = (BigNumber)1u;
         }
@@ -108,78 +108,78 @@ internal class LucasGroup : BinaryField, ICloneable
         ElementPair res = new ElementPair(this);
 
         u >>= 1;
-        LoadWords(u, res.Numerator.Words);
+        LoadWords(u, res.X.Words);
 
-        if (res.Numerator.Words[0] != 0 || lowBit != 0)
+        if (res.X.Words[0] != 0 || lowBit != 0)
         {
             this.Decompress(res, lowBit);
         }
         else
         {
-            res.Denominator = res.Numerator;
+            res.Y = res.X;
         }
 
         return res;
     }
 
-    public static BigNumber ComputeTrace(ElementPair a)
+    public static BigNumber ExtractX(ElementPair a)
     {
-        return a.Owner.ToBigNumber(a.Numerator.Words);
+        return a.Owner.ToBigNumber(a.X.Words);
     }
 
-    public ElementPair Add(ElementPair k, ElementPair i)
+    public ElementPair Add(ElementPair a, ElementPair b)
     {
-        ElementPair res = new ElementPair(k.Owner);
+        ElementPair res = new ElementPair(a.Owner);
 
-        if (k.Numerator.Words[0] + k.Denominator.Words[0] == 0)
+        if (a.X.Words[0] + a.Y.Words[0] == 0)
         {
-            res = i;
+            res = b;
         }
-        else if (i.Numerator.Words[0] + i.Denominator.Words[0] == 0)
+        else if (b.X.Words[0] + b.Y.Words[0] == 0)
         {
-            res = k;
+            res = a;
         }
         else
         {
             uint[] slope, second, third;
 
-            uint[] first = AddWords(k.Numerator.Words, i.Numerator.Words);
+            uint[] first = AddWords(a.X.Words, b.X.Words);
 
             if (first[0] == 0)
             {
-                if (BinaryField.WordsEqual(k.Denominator.Words, i.Denominator.Words))
+                if (BinaryField.WordsEqual(a.Y.Words, b.Y.Words))
                 {
-                    first = InvertWords(k.Numerator.Words);
+                    first = InvertWords(a.X.Words);
 
-                    second = MultiplyWords(first, k.Denominator.Words);
+                    second = MultiplyWords(first, a.Y.Words);
                     Reduce(second);
 
-                    slope = AddWords(second, k.Numerator.Words);
+                    slope = AddWords(second, a.X.Words);
 
                     first = SquareWords(slope);
                     Reduce(first);
 
-                    res.Numerator.Words = AddWords(first, slope);
+                    res.X.Words = AddWords(first, slope);
 
-                    first = SquareWords(k.Numerator.Words);
+                    first = SquareWords(a.X.Words);
 
-                    second = MultiplyWords(slope, res.Numerator.Words);
+                    second = MultiplyWords(slope, res.X.Words);
                     third = AddWords(first, second);
                     Reduce(third);
 
-                    res.Denominator.Words = AddWords(third, res.Numerator.Words);
+                    res.Y.Words = AddWords(third, res.X.Words);
                 }
                 else
                 {
-                    res.Numerator.Words[0] = 0;
-                    res.Denominator.Words[0] = 0;
+                    res.X.Words[0] = 0;
+                    res.Y.Words[0] = 0;
                 }
             }
             else
             {
                 second = InvertWords(first);
 
-                first = AddWords(k.Denominator.Words, i.Denominator.Words);
+                first = AddWords(a.Y.Words, b.Y.Words);
                 slope = MultiplyWords(first, second);
                 Reduce(slope);
 
@@ -187,39 +187,39 @@ internal class LucasGroup : BinaryField, ICloneable
                 Reduce(first);
 
                 second = AddWords(first, slope);
-                first = AddWords(second, k.Numerator.Words);
-                res.Numerator.Words = AddWords(first, i.Numerator.Words);
+                first = AddWords(second, a.X.Words);
+                res.X.Words = AddWords(first, b.X.Words);
 
-                first = AddWords(k.Numerator.Words, res.Numerator.Words);
+                first = AddWords(a.X.Words, res.X.Words);
                 second = MultiplyWords(slope, first);
                 Reduce(second);
 
-                first = AddWords(second, res.Numerator.Words);
-                res.Denominator.Words = AddWords(first, k.Denominator.Words);
+                first = AddWords(second, res.X.Words);
+                res.Y.Words = AddWords(first, a.Y.Words);
             }
         }
 
         return res;
     }
 
-    public ElementPair Subtract(ElementPair k, ElementPair i)
+    public ElementPair Subtract(ElementPair a, ElementPair b)
     {
         ElementPair res = new ElementPair(this);
 
-        BinaryField.CopyWords(i.Numerator.Words, res.Numerator.Words);
-        res.Denominator.Words = AddWords(i.Numerator.Words, i.Denominator.Words);
-        return this.Add(k, res);
+        BinaryField.CopyWords(b.X.Words, res.X.Words);
+        res.Y.Words = AddWords(b.X.Words, b.Y.Words);
+        return this.Add(a, res);
     }
 
-    public static ElementPair ScalarMultiply(ElementPair k, BigNumber n)
+    public static ElementPair ScalarMultiply(ElementPair point, BigNumber n)
     {
-        ElementPair res = new ElementPair(k.Owner);
+        ElementPair res = new ElementPair(point.Owner);
         BigNumber t = n * (BigNumber)3u;
 
-        res.Numerator.Words[0] = 0;
-        res.Denominator.Words[0] = 0;
+        res.X.Words[0] = 0;
+        res.Y.Words[0] = 0;
 
-        ElementPair runner = (ElementPair)k.Clone();
+        ElementPair runner = (ElementPair)point.Clone();
 
         uint last = t.BitLength() - 1;
         uint i = 1;
@@ -252,31 +252,31 @@ internal class LucasGroup : BinaryField, ICloneable
         return this.Decompress(b, 0u);
     }
 
-    private int Decompress(ElementPair b, uint h)
+    private int Decompress(ElementPair b, uint lowBit)
     {
-        if (b.Numerator.Words[0] == 0)
+        if (b.X.Words[0] == 0)
         {
-            SquareRootWords(curveConstant.Words, b.Denominator.Words);
+            SquareRootWords(curveConstant.Words, b.Y.Words);
         }
         else
         {
-            RingElement test = SquareOf(b.Numerator) * b.Numerator + curveConstant;
-            b.Denominator.Words[0] = 0;
+            RingElement test = SquareOf(b.X) * b.X + curveConstant;
+            b.Y.Words[0] = 0;
             if (test.Words[0] != 0)
             {
                 RingElement y = new RingElement(this);
-                RingElement quotient = test / SquareOf(b.Numerator);
+                RingElement quotient = test / SquareOf(b.X);
                 if (TraceOf(quotient.Words) != 0)
                 {
                     return 0;
                 }
                 y.Words = HalfTrace(quotient.Words);
-                if (LowBit(y) != h)
+                if (LowBit(y) != lowBit)
                 {
                     y.Words[1] ^= 1;
                 }
 
-                b.Denominator = b.Numerator * y;
+                b.Y = b.X * y;
             }
         }
         return 1;
@@ -296,20 +296,20 @@ internal class LucasGroup : BinaryField, ICloneable
         return 1;
     }
 
-    public static BigNumber LucasSequence(BigNumber i, BigNumber g, uint p)
+    public static BigNumber LucasSequence(BigNumber trace, BigNumber fieldSize, uint degree)
     {
-        BigNumber a, k, l;
+        BigNumber next, previous, current;
 
-        k = (BigNumber)2u;
-        l = (BigNumber)i.Clone();
+        previous = (BigNumber)2u;
+        current = (BigNumber)trace.Clone();
 
-        for (; p > 1; p--)
+        for (; degree > 1; degree--)
         {
-            a = i * l - g * k;
-            k = l;
-            l = a;
+            next = trace * current - fieldSize * previous;
+            previous = current;
+            current = next;
         }
-        return l;
+        return current;
     }
 
     private static uint LowBit(RingElement h)

@@ -193,12 +193,12 @@ internal sealed class PrimeSieve
         }
     }
 
-    public static bool PassesBase2Test(BigNumber an)
+    public static bool PassesBase2Test(BigNumber number)
     {
-        return BigNumber.ModPow((BigNumber)2u, an - (BigNumber)1u, an) == (BigNumber)1u;
+        return BigNumber.ModPow((BigNumber)2u, number - (BigNumber)1u, number) == (BigNumber)1u;
     }
 
-    public static bool PassesSmallBases(BigNumber an)
+    public static bool PassesSmallBases(BigNumber number)
     {
         uint[] bases = new uint[]
     {
@@ -207,44 +207,44 @@ internal sealed class PrimeSieve
 
         for (uint index = 0; index < bases.Length; index++)
         {
-            if (BigNumber.ModPow((BigNumber)bases[index], an - (BigNumber)1u, an) != (BigNumber)1u)
+            if (BigNumber.ModPow((BigNumber)bases[index], number - (BigNumber)1u, number) != (BigNumber)1u)
                 return false;
         }
 
         return true;
     }
 
-    public static BigNumber RandomBelow(BigNumber an)
+    public static BigNumber RandomBelow(BigNumber number)
     {
-        BigNumber am = (BigNumber)0u;
+        BigNumber value = (BigNumber)0u;
 
         var random = Random.Shared;
-        while (am < an)
-            am = am * (BigNumber)32767u + (BigNumber)(uint)random.Next(32767);
+        while (value < number)
+            value = value * (BigNumber)32767u + (BigNumber)(uint)random.Next(32767);
 
-        return am % an;
+        return value % number;
     }
 
-    public static bool PassesRabinMiller(BigNumber an)
+    public static bool PassesRabinMiller(BigNumber number)
     {
         uint rounds = 100;
         uint shifts = 0;
 
-        BigNumber am = an - (BigNumber)1u;
+        BigNumber odd = number - (BigNumber)1u;
 
-        while (am % (BigNumber)2u == (BigNumber)0u)
+        while (odd % (BigNumber)2u == (BigNumber)0u)
         {
             shifts++;
-            am /= (BigNumber)2u;
+            odd /= (BigNumber)2u;
         }
 
         for (uint k = 1; k <= rounds; ++k)
         {
-            BigNumber witness = (BigNumber)1u + RandomBelow(an - (BigNumber)1u);
+            BigNumber witness = (BigNumber)1u + RandomBelow(number - (BigNumber)1u);
 
-            BigNumber x = BigNumber.ModPow(witness, am, an);
+            BigNumber x = BigNumber.ModPow(witness, odd, number);
 
-            if (x == (BigNumber)1u || x == (an - (BigNumber)1u))
+            if (x == (BigNumber)1u || x == (number - (BigNumber)1u))
             {
                 continue;
             }
@@ -255,9 +255,9 @@ internal sealed class PrimeSieve
                     if (step == shifts)
                         return false;
 
-                    x = x * x % an;
+                    x = x * x % number;
 
-                    if (x == (an - (BigNumber)1u))
+                    if (x == (number - (BigNumber)1u))
                     {
                         break;
                     }
@@ -272,8 +272,8 @@ internal sealed class PrimeSieve
         return true;
     }
 
-    public static bool IsPrime(BigNumber an)
+    public static bool IsPrime(BigNumber number)
     {
-        return (PassesSmallBases(an) && PassesRabinMiller(an));
+        return (PassesSmallBases(number) && PassesRabinMiller(number));
     }
 }

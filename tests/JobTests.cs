@@ -8,7 +8,7 @@ public class JobTests
 
     private static bool IsInfinity(ElementPair point)
     {
-        return point.Numerator.Words[0] == 0 && point.Denominator.Words[0] == 0;
+        return point.X.Words[0] == 0 && point.Y.Words[0] == 0;
     }
 
     private static BigInteger Mix(BigInteger value, BigInteger modulus)
@@ -54,7 +54,7 @@ public class JobTests
         Assert.True(IsInfinity(rootOfB + rootOfB));
         Assert.True(IsInfinity(system.Generator - system.Generator));
 
-        RingElement x = system.Generator.Numerator;
+        RingElement x = system.Generator.X;
         Assert.Equal((x * x).Words, RingElement.Square(x).Words);
     }
 
