@@ -2,7 +2,7 @@ using System;
 
 // GF((2^n)^m) = GF(2^n)[x] / (x^m + x^Step + 1). An element is a Words array:
 // w[0] = L, the number of coefficients (0 for zero), w[1..L] the coefficients
-// of x^0..x^(L-1) in the basis of FieldTables(n, Rank), with w[L] != 0.
+// of x^0..x^(L-1) in the basis of FieldTables(n, Polynomial), with w[L] != 0.
 internal class BinaryField : ICloneable
 {
     public uint BaseDegree;
@@ -22,7 +22,7 @@ internal class BinaryField : ICloneable
         ExtensionDegree = p.Modulus;
         TotalDegree = p.FieldDegree * p.Modulus;
         step = p.Step;
-        tables = new FieldTables(p.FieldDegree, p.Rank);
+        tables = new FieldTables(p.FieldDegree, p.Polynomial);
 
         traceOne = new uint[386];
         for (uint bit = 0; TraceOf(traceOne) == 0; bit++)

@@ -271,7 +271,7 @@ internal sealed class IrreducibleSearch : ICloneable
             x.FieldDegree = degree;
             x.Modulus = modulus;
             x.Step = step;
-            x.Rank = polynomial;
+            x.Polynomial = polynomial;
             x.Seed = seed;
             x.Index = (t - lowerBound) / 2;
             x.Multiplier = (uint)multiplier;

@@ -33,7 +33,7 @@ internal class LucasGroup : BinaryField, ICloneable
 
         BigNumber cofactor = (BigNumber)(count * e.Multiplier);
 
-        Order = e.Tau;
+        Order = e.Order;
 
         if (Order == (BigNumber)0u)
         {
@@ -47,10 +47,10 @@ internal class LucasGroup : BinaryField, ICloneable
                             );
             Order /= cofactor;
 
-            e.Tau = Order;
+            e.Order = Order;
         }
 
-        if (e.Rho == (BigNumber)0u)
+        if (e.Generator == (BigNumber)0u)
         {
             SampleCounter = 0;
 
@@ -59,11 +59,11 @@ internal class LucasGroup : BinaryField, ICloneable
                 Generator = cofactor * Sample();
             } while (Generator.X.Words[0] + Generator.Y.Words[0] == 0);
 
-            e.Rho = ExtractValue(Generator);
+            e.Generator = ExtractValue(Generator);
         }
         else
         {
-            Generator = FromValue(e.Rho);
+            Generator = FromValue(e.Generator);
         }
     }
 

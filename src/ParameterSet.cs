@@ -5,7 +5,7 @@ internal class ParameterSet : ICloneable
     public uint FieldDegree;
     public uint Modulus;
     public uint Step;
-    public uint Rank;
+    public uint Polynomial;
     public uint Seed;
     public uint Index;
     public uint Multiplier;
@@ -19,19 +19,19 @@ internal class ParameterSet : ICloneable
        FieldDegree = other.FieldDegree;
        Modulus = other.Modulus;
        Step = other.Step;
-       Rank = other.Rank;
+       Polynomial = other.Polynomial;
        Seed = other.Seed;
        Index = other.Index;
        Multiplier = other.Multiplier;
     }
 
-    public ParameterSet(uint fieldDegree, uint modulus, uint step, uint rank,
+    public ParameterSet(uint fieldDegree, uint modulus, uint step, uint polynomial,
         uint seed, uint index, uint multiplier)
     {
       FieldDegree = fieldDegree;
       Modulus = modulus;
       Step = step;
-      Rank = rank;
+      Polynomial = polynomial;
       Seed = seed;
       Index = index;
       Multiplier = multiplier;

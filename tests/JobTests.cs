@@ -105,7 +105,7 @@ public class JobTests
 
         Assert.True(new IrreducibleSearch(9).TrySearch(7, found));
         Assert.Equal(new uint[] { 9, 7, 1, 17, 43, 48, 1 },
-            new[] { found.FieldDegree, found.Modulus, found.Step, found.Rank, found.Seed, found.Index, found.Multiplier });
+            new[] { found.FieldDegree, found.Modulus, found.Step, found.Polynomial, found.Seed, found.Index, found.Multiplier });
 
         var searched = new KeyedSystem(new ExtendedParameterSet(found));
         BigInteger privateKey = searched.RandomUnit();
