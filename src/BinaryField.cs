@@ -195,10 +195,10 @@ internal class BinaryField : ICloneable
 
     public BigNumber ToBigNumber(uint[] w)
     {
-        BigNumber value = (BigNumber)0u;
+        BigNumber value = 0u;
         for (uint i = w[0]; i > 0; i--)
         {
-            value = (value << (int)BaseDegree) + (BigNumber)w[i];
+            value = (value << (int)BaseDegree) + w[i];
         }
         return value;
     }
@@ -206,10 +206,10 @@ internal class BinaryField : ICloneable
     public void LoadWords(BigNumber value, uint[] w)
     {
         w[0] = 0;
-        for (; value != (BigNumber)0u; value >>= (int)BaseDegree)
+        for (; value != 0u; value >>= (int)BaseDegree)
         {
             w[0]++;
-            w[w[0]] = (uint)(value & (BigNumber)(BaseSize - 1u));
+            w[w[0]] = (uint)(value & (BaseSize - 1u));
         }
     }
 

@@ -16,16 +16,16 @@ internal sealed class ExtendedParameterSet : ParameterSet, ICloneable
         Index = source.Index;
         Multiplier = source.Multiplier;
 
-        Order = (BigNumber)0u;
-        Generator = (BigNumber)0u;
-        Sigma = (BigNumber)0u;
+        Order = 0u;
+        Generator = 0u;
+        Sigma = 0u;
     }
 
     private ExtendedParameterSet(ExtendedParameterSet other) : base(other)
     {
-        Sigma = (BigNumber)other.Sigma.Clone();
-        Order = (BigNumber)other.Order.Clone();
-        Generator = (BigNumber)other.Generator.Clone();
+        Sigma = other.Sigma.Clone();
+        Order = other.Order.Clone();
+        Generator = other.Generator.Clone();
     }
 
     public new object Clone()

@@ -24,7 +24,7 @@ internal sealed class IrreducibleSearch : ICloneable
       lowerBound = x.lowerBound;
       upperBound = x.upperBound;
       seedTable = (uint[])x.seedTable?.Clone();
-      smallPrimeProduct = (BigNumber)x.smallPrimeProduct.Clone();
+      smallPrimeProduct = x.smallPrimeProduct.Clone();
     }
 
     public IrreducibleSearch(uint bits)
@@ -81,11 +81,11 @@ internal sealed class IrreducibleSearch : ICloneable
 
       PrimeSieve sieve = new PrimeSieve(1000);
 
-      smallPrimeProduct = (BigNumber)1u;
+      smallPrimeProduct = 1u;
 
       for (uint index = 0; index < sieve.PrimeCount; index++)
       {
-        smallPrimeProduct *= (BigNumber)sieve.Primes[index];
+        smallPrimeProduct *= sieve.Primes[index];
       }
     }
 
@@ -124,7 +124,7 @@ internal sealed class IrreducibleSearch : ICloneable
 
     private static BigNumber PolyMultiply(BigNumber left, BigNumber right)
     {
-      BigNumber product = (BigNumber)0u;
+      BigNumber product = 0u;
 
       for (uint length = right.BitLength(), bit = 0; bit < length; bit++)
       {
@@ -139,7 +139,7 @@ internal sealed class IrreducibleSearch : ICloneable
     {
       BigNumber a = left;
 
-      for (BigNumber b = right; b != (BigNumber)0u; )
+      for (BigNumber b = right; b != 0u; )
       {
         BigNumber t = PolyMod(a, b);
         a = b;
@@ -152,13 +152,13 @@ internal sealed class IrreducibleSearch : ICloneable
     private static bool IsIrreducible(BigNumber poly)
     {
       uint top = poly.BitLength() - 1;
-      BigNumber p = (BigNumber)2u;
+      BigNumber p = 2u;
 
       for (uint i = 1; i < top; ++i)
       {
         p = PolyMod(PolyMultiply(p, p), poly);
-        BigNumber y = PolyGcd(p ^ (BigNumber)2u, poly);
-        if (y != (BigNumber)1u)
+        BigNumber y = PolyGcd(p ^ 2u, poly);
+        if (y != 1u)
         {
           return false;
         }
@@ -184,33 +184,33 @@ internal sealed class IrreducibleSearch : ICloneable
     {
       var size = BigNumber.PowerOfTwo(bits);
 
-      for (var candidate = size + (BigNumber)1u; candidate < (BigNumber)2u * size; candidate += (BigNumber)2u)
+      for (var candidate = size + 1u; candidate < 2u * size; candidate += 2u)
       {
         if (IsIrreducible(candidate))
         {
-          var rest = size - (BigNumber)1u;
+          var rest = size - 1u;
           var divisor = (BigNumber)2u;
 
           for (; ; )
           {
-            if (divisor != size - (BigNumber)1u && rest % divisor == (BigNumber)0u)
+            if (divisor != size - 1u && rest % divisor == 0u)
             {
-              if (PolyPowMod((BigNumber)2u, (size - (BigNumber)1u) / divisor, candidate) == (BigNumber)1u)
+              if (PolyPowMod(2u, (size - 1u) / divisor, candidate) == 1u)
                 break;
 
               do
               {
                 rest /= divisor;
-              } while (rest % divisor == (BigNumber)0u);
+              } while (rest % divisor == 0u);
             }
 
             if (divisor >= rest)
               return (uint)(candidate - size);
 
-            if (divisor == (BigNumber)2u)
-              divisor = (BigNumber)3u;
+            if (divisor == 2u)
+              divisor = 3u;
             else
-              divisor += (BigNumber)2u;
+              divisor += 2u;
             if (divisor * divisor > rest)
               divisor = rest;
           }
@@ -227,7 +227,7 @@ internal sealed class IrreducibleSearch : ICloneable
       if (seedTable == null || modulus < 3 || !IsSmallPrime(modulus) || degree % modulus == 0)
         return false;
 
-      while (!IsIrreducible((BigNumber)1u + BigNumber.PowerOfTwo(step) + BigNumber.PowerOfTwo(modulus)))
+      while (!IsIrreducible(1u + BigNumber.PowerOfTwo(step) + BigNumber.PowerOfTwo(modulus)))
       {
         step++;
 
@@ -250,10 +250,10 @@ internal sealed class IrreducibleSearch : ICloneable
 
         var baseValue = BigNumber.PowerOfTwo(degree);
 
-        var order = BigNumber.PowerOfTwo(totalDegree) + (BigNumber)1u
-          - LucasGroup.LucasSequence(baseValue - (BigNumber)(t - 1u), baseValue, modulus);
+        var order = BigNumber.PowerOfTwo(totalDegree) + 1u
+          - LucasGroup.LucasSequence(baseValue - (t - 1u), baseValue, modulus);
 
-        order /= (BigNumber)t;
+        order /= t;
 
         var multiplier = (BigNumber)1u;
 
@@ -263,7 +263,7 @@ internal sealed class IrreducibleSearch : ICloneable
         {
           factor = BigNumber.Gcd(order, factor);
 
-          if (factor == (BigNumber)1u)
+          if (factor == 1u)
           {
             if (!PrimeSieve.IsPrime(order) || LucasGroup.CheckOrder(10u, BigNumber.PowerOfTwo(totalDegree), order) == 0)
               break;
@@ -288,7 +288,7 @@ internal sealed class IrreducibleSearch : ICloneable
 
           multiplier *= factor;
 
-          if (multiplier > (BigNumber)65535u)
+          if (multiplier > 65535u)
             break;
 
           order /= factor;

@@ -54,13 +54,13 @@ internal sealed class KeyedSystem : LucasGroup
 
     public BigNumber RandomUnit()
     {
-      BigNumber value = (BigNumber)0u;
+      BigNumber value = 0u;
 
-      for (; value < this.Order; value = (value << 15) + (BigNumber)this.NextUInt(32768u))
+      for (; value < this.Order; value = (value << 15) + this.NextUInt(32768u))
       {
       }
 
-      value = (BigNumber)2u + value % (this.Order - (BigNumber)3u);
+      value = 2u + value % (this.Order - 3u);
 
       return value;
     }
@@ -93,9 +93,9 @@ internal sealed class KeyedSystem : LucasGroup
         nonce = RandomUnit();
         BigNumber x = ExtractX(nonce * Generator);
 
-        transcript.Challenge = combiner != null ? combiner(x + message, this.Order) % (BigNumber.PowerOfTwo(bits) - (BigNumber)1u) : ((x + message) % this.Order);
+        transcript.Challenge = combiner != null ? combiner(x + message, this.Order) % (BigNumber.PowerOfTwo(bits) - 1u) : ((x + message) % this.Order);
       }
-      while (transcript.Challenge == (BigNumber)0u);
+      while (transcript.Challenge == 0u);
 
       transcript.Response = (nonce + privateKey * transcript.Challenge) % this.Order;
       return transcript;
@@ -104,7 +104,7 @@ internal sealed class KeyedSystem : LucasGroup
     public bool CheckTranscript(BigNumber message, Transcript transcript, BigNumber publicValue, Combiner combiner, uint bits)
     {
       var s = ExtractX(transcript.Response * Generator - transcript.Challenge * this.FromValue(publicValue));
-      var v = combiner != null ? combiner(message + s, this.Order) % (BigNumber.PowerOfTwo(bits) - (BigNumber)1u) : ((message + s) % this.Order);
+      var v = combiner != null ? combiner(message + s, this.Order) % (BigNumber.PowerOfTwo(bits) - 1u) : ((message + s) % this.Order);
 
       return v == transcript.Challenge;
     }
@@ -120,7 +120,7 @@ internal sealed class KeyedSystem : LucasGroup
         BigNumber x = ExtractX(nonce * Generator);
         transcript.Challenge = x % this.Order;
       }
-      while (transcript.Challenge == (BigNumber)0u);
+      while (transcript.Challenge == 0u);
 
       transcript.Response = BigNumber.ModInverse(nonce, this.Order) * (combiner(message, this.Order) + privateKey * transcript.Challenge) % this.Order;
       return transcript;

@@ -14,7 +14,7 @@ internal class LucasGroup : BinaryField, ICloneable
         {
             Generator = (ElementPair)x.Generator.Clone();
         }
-        Order = (BigNumber)x.Order.Clone();
+        Order = x.Order.Clone();
         curveConstant = (RingElement)x.curveConstant.Clone();
     }
 
@@ -31,17 +31,17 @@ internal class LucasGroup : BinaryField, ICloneable
 
         uint count = lower + 2u * e.Index;
 
-        BigNumber cofactor = (BigNumber)(count * e.Multiplier);
+        BigNumber cofactor = count * e.Multiplier;
 
         Order = e.Order;
 
-        if (Order == (BigNumber)0u)
+        if (Order == 0u)
         {
             BigNumber baseValue = BigNumber.PowerOfTwo(BaseDegree);
 
-            Order = BigNumber.PowerOfTwo(TotalDegree) + (BigNumber)1u - LucasSequence
+            Order = BigNumber.PowerOfTwo(TotalDegree) + 1u - LucasSequence
                             (
-                                baseValue - (BigNumber)(count - 1u),
+                                baseValue - (count - 1u),
                                 baseValue,
                                 ExtensionDegree
                             );
@@ -50,7 +50,7 @@ internal class LucasGroup : BinaryField, ICloneable
             e.Order = Order;
         }
 
-        if (e.Generator == (BigNumber)0u)
+        if (e.Generator == 0u)
         {
             SampleCounter = 0;
 
@@ -82,21 +82,21 @@ internal class LucasGroup : BinaryField, ICloneable
 
     public static BigNumber ExtractValue(ElementPair d)
     {
-        BigNumber value = (BigNumber)0u;
+        BigNumber value = 0u;
 
         if (d.X.Words[0] != 0)
         {
             value = ExtractX(d);
 
-            value = value * (BigNumber)2u + (BigNumber)LowBit(d.Y / d.X);
+            value = value * 2u + LowBit(d.Y / d.X);
         }
         else if (d.Y.Words[0] != 0u)
         {
-            value = (BigNumber)1u;
+            value = 1u;
         }
         else
         {
-            value = (BigNumber)0u;
+            value = 0u;
         }
 
         return value;
@@ -104,7 +104,7 @@ internal class LucasGroup : BinaryField, ICloneable
 
     public ElementPair FromValue(BigNumber u)
     {
-        uint lowBit = (uint)(u & (BigNumber)1u);
+        uint lowBit = (uint)(u & 1u);
         ElementPair res = new ElementPair(this);
 
         u >>= 1;
@@ -214,7 +214,7 @@ internal class LucasGroup : BinaryField, ICloneable
     public static ElementPair ScalarMultiply(ElementPair point, BigNumber n)
     {
         ElementPair res = new ElementPair(point.Owner);
-        BigNumber t = n * (BigNumber)3u;
+        BigNumber t = n * 3u;
 
         res.X.Words[0] = 0;
         res.Y.Words[0] = 0;
@@ -284,12 +284,12 @@ internal class LucasGroup : BinaryField, ICloneable
 
     public static int CheckOrder(uint n, BigNumber g, BigNumber p)
     {
-        BigNumber r = (BigNumber)1U;
+        BigNumber r = 1U;
 
         for (uint i = 1; i < n; i++)
         {
             r = r * g % p;
-            if ((r == (BigNumber)1U))
+            if ((r == 1U))
                 return 0;
         }
 
@@ -300,8 +300,8 @@ internal class LucasGroup : BinaryField, ICloneable
     {
         BigNumber next, previous, current;
 
-        previous = (BigNumber)2u;
-        current = (BigNumber)trace.Clone();
+        previous = 2u;
+        current = trace.Clone();
 
         for (; degree > 1; degree--)
         {

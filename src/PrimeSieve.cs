@@ -73,7 +73,7 @@ internal sealed class PrimeSieve
             {
                 uint prime = Primes[index];
 
-                uint offset = (uint)(start % (BigNumber)prime);
+                uint offset = (uint)(start % prime);
 
                 if (offset != 0)
                     offset = prime - offset;
@@ -91,26 +91,26 @@ internal sealed class PrimeSieve
                     return start;
                 }
 
-                start += (BigNumber)1u;
+                start += 1u;
             }
         }
     }
 
     public bool IsPrimeWithBound(BigNumber value, out BigNumber cofactor, BigNumber bound)
     {
-        cofactor = (BigNumber)1u;
+        cofactor = 1u;
 
         for (uint index = 0; index < PrimeCount; index++)
         {
             uint prime = Primes[index];
 
-            while (value % (BigNumber)prime == (BigNumber)0u)
+            while (value % prime == 0u)
             {
-                if (value == (BigNumber)prime)
+                if (value == prime)
                     return true;
 
-                value /= (BigNumber)prime;
-                cofactor *= (BigNumber)prime;
+                value /= prime;
+                cofactor *= prime;
 
                 if (value < bound)
                     return false;
@@ -122,7 +122,7 @@ internal sealed class PrimeSieve
 
     private BigNumber NextSafePrime(BigNumber start)
     {
-        return NextSafePrime(start, (BigNumber)0u);
+        return NextSafePrime(start, 0u);
     }
 
     private BigNumber NextSafePrime(BigNumber start, BigNumber limit)
@@ -153,7 +153,7 @@ internal sealed class PrimeSieve
             {
                 uint prime = Primes[index];
 
-                uint offset = (uint)(start % (BigNumber)prime);
+                uint offset = (uint)(start % prime);
 
                 if (offset != 0)
                     offset = prime - offset;
@@ -163,7 +163,7 @@ internal sealed class PrimeSieve
                     lowCandidates[offset] = 0;
                 }
 
-                offset = (uint)((start * (BigNumber)2u + (BigNumber)1u) % (BigNumber)prime);
+                offset = (uint)((start * 2u + 1u) % prime);
 
                 if (offset != 0)
                     offset = prime - offset;
@@ -181,21 +181,21 @@ internal sealed class PrimeSieve
                 if ((lowCandidates[index] != 0)
                     && (highCandidates[index * 2] != 0)
                     && (PassesBase2Test(start))
-                    && (PassesBase2Test(start * (BigNumber)2u + (BigNumber)1u))
+                    && (PassesBase2Test(start * 2u + 1u))
                     && (IsPrime(start))
-                    && (IsPrime(start * (BigNumber)2u + (BigNumber)1u)))
+                    && (IsPrime(start * 2u + 1u)))
                 {
                     return start;
                 }
 
-                start += (BigNumber)1u;
+                start += 1u;
             }
         }
     }
 
     public static bool PassesBase2Test(BigNumber number)
     {
-        return BigNumber.ModPow((BigNumber)2u, number - (BigNumber)1u, number) == (BigNumber)1u;
+        return BigNumber.ModPow(2u, number - 1u, number) == 1u;
     }
 
     public static bool PassesSmallBases(BigNumber number)
@@ -207,7 +207,7 @@ internal sealed class PrimeSieve
 
         for (uint index = 0; index < bases.Length; index++)
         {
-            if (BigNumber.ModPow((BigNumber)bases[index], number - (BigNumber)1u, number) != (BigNumber)1u)
+            if (BigNumber.ModPow(bases[index], number - 1u, number) != 1u)
                 return false;
         }
 
@@ -216,11 +216,11 @@ internal sealed class PrimeSieve
 
     public static BigNumber RandomBelow(BigNumber number)
     {
-        BigNumber value = (BigNumber)0u;
+        BigNumber value = 0u;
 
         var random = Random.Shared;
         while (value < number)
-            value = value * (BigNumber)32767u + (BigNumber)(uint)random.Next(32767);
+            value = value * 32767u + random.Next(32767);
 
         return value % number;
     }
@@ -230,21 +230,21 @@ internal sealed class PrimeSieve
         uint rounds = 100;
         uint shifts = 0;
 
-        BigNumber odd = number - (BigNumber)1u;
+        BigNumber odd = number - 1u;
 
-        while (odd % (BigNumber)2u == (BigNumber)0u)
+        while (odd % 2u == 0u)
         {
             shifts++;
-            odd /= (BigNumber)2u;
+            odd /= 2u;
         }
 
         for (uint k = 1; k <= rounds; ++k)
         {
-            BigNumber witness = (BigNumber)1u + RandomBelow(number - (BigNumber)1u);
+            BigNumber witness = 1u + RandomBelow(number - 1u);
 
             BigNumber x = BigNumber.ModPow(witness, odd, number);
 
-            if (x == (BigNumber)1u || x == (number - (BigNumber)1u))
+            if (x == 1u || x == (number - 1u))
             {
                 continue;
             }
@@ -257,11 +257,11 @@ internal sealed class PrimeSieve
 
                     x = x * x % number;
 
-                    if (x == (number - (BigNumber)1u))
+                    if (x == (number - 1u))
                     {
                         break;
                     }
-                    if (x == (BigNumber)1u)
+                    if (x == 1u)
                     {
                         return false;
                     }
