@@ -39,7 +39,7 @@ class FieldTables : ICloneable
         Mask = other.Mask;
     }
 
-    public uint[] ComputeWeights()
+    public uint[] CountPoints()
     {
         uint[] table = new uint[Size];
 

@@ -50,7 +50,7 @@ internal sealed class IrreducibleSearch : ICloneable
         return;
       }
 
-      uint[] weights;
+      uint[] pointCounts;
 
       uint count;
 
@@ -60,7 +60,7 @@ internal sealed class IrreducibleSearch : ICloneable
 
       upperBound = size + 2 * root;
 
-      weights = tables.ComputeWeights();
+      pointCounts = tables.CountPoints();
 
       seedTable = new uint[upperBound - lowerBound + 1];
       count = lowerBound;
@@ -72,7 +72,7 @@ internal sealed class IrreducibleSearch : ICloneable
       uint seed;
       for (seed = 1; seed < size; seed++)
       {
-        count = weights[seed];
+        count = pointCounts[seed];
         if (seedTable[count - lowerBound] == 0)
         {
           seedTable[count - lowerBound] = seed;
