@@ -260,12 +260,12 @@ internal class LucasGroup : BinaryField, ICloneable
         }
         else
         {
-            RingElement test = SquareOf(b.X) * b.X + curveConstant;
+            RingElement test = RingElement.Square(b.X) * b.X + curveConstant;
             b.Y.Words[0] = 0;
             if (test.Words[0] != 0)
             {
                 RingElement y = new RingElement(this);
-                RingElement quotient = test / SquareOf(b.X);
+                RingElement quotient = test / RingElement.Square(b.X);
                 if (TraceOf(quotient.Words) != 0)
                 {
                     return 0;
@@ -322,14 +322,6 @@ internal class LucasGroup : BinaryField, ICloneable
         {
             return h.Words[1] & 1;
         }
-    }
-
-    private static RingElement SquareOf(RingElement h)
-    {
-        RingElement m = new RingElement(h.Ring);
-        m.Words = h.Ring.SquareWords(h.Words);
-        h.Ring.Reduce(m.Words);
-        return m;
     }
 
     public new object Clone()
